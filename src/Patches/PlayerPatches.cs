@@ -65,4 +65,26 @@ namespace TrollToll.Patches
             return true;
         }
     }
+
+    /// <summary>
+    /// Shows the biome's Boss Relief summary top-left once each time the local player enters
+    /// another biome.
+    /// </summary>
+    [HarmonyPatch(typeof(Player), "Update")]
+    public static class Player_Update_Patch
+    {
+        private static Heightmap.Biome _lastBiome = Heightmap.Biome.None;
+
+        [HarmonyPostfix]
+        public static void Postfix(Player __instance)
+        {
+            if (__instance != Player.m_localPlayer || !TrollTollPlugin.ShowBiomeEntryMessage.Value) return;
+
+            Heightmap.Biome biome = BiomeManager.GetPrimaryBiome(__instance.GetCurrentBiome());
+            if (biome == _lastBiome) return;
+
+            _lastBiome = biome;
+            __instance.Message(MessageHud.MessageType.TopLeft, BossReliefManager.GetStatusSummary(biome));
+        }
+    }
 }
