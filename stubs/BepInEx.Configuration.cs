@@ -56,7 +56,6 @@ namespace BepInEx.Configuration
                     // A value the file can't hold for this type leaves the default.
                 }
             }
-            _entries.RemoveAll(e => e.Section == section && e.Key == key);
             _entries.Add(entry);
             Save();
             return entry;
