@@ -47,14 +47,7 @@ namespace BepInEx.Configuration
             ConfigEntry<T> entry = new ConfigEntry<T>(section, key, defaultValue, configDescription);
             if (_fileValues.TryGetValue((section, key), out string text))
             {
-                try
-                {
-                    entry.Value = (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(text);
-                }
-                catch (Exception)
-                {
-                    // A value the file can't hold for this type leaves the default.
-                }
+                entry.Value = (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(text);
             }
             _entries.Add(entry);
             Save();

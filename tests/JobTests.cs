@@ -46,7 +46,6 @@ namespace TrollToll.Tests
             {
                 other.UnpatchAll("other.plugin");
             }
-            Load();
         }
 
         private static void OtherPostfix() { }
