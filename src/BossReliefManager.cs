@@ -128,7 +128,7 @@ namespace TrollToll
             }
 
             // Calculate relief
-            float base_ = TrollTollPlugin.BossReliefBasePercent.Value;
+            float basePercent = TrollTollPlugin.BossReliefBasePercent.Value;
             float perAdditional = TrollTollPlugin.BossReliefPerAdditionalBossPercent.Value;
             float cap = TrollTollPlugin.BossReliefCapPercent.Value;
             string mode = TrollTollPlugin.BossReliefCalculationMode.Value;
@@ -162,7 +162,7 @@ namespace TrollToll
                 }
             }
 
-            float totalRelief = base_ + (additionalBossesDefeated * perAdditional);
+            float totalRelief = basePercent + (additionalBossesDefeated * perAdditional);
             // A cap of 100 yields 1.0, which the stamina patches treat as a full skip, even in
             // combat.
             float clampedRelief = Mathf.Clamp(totalRelief, 0f, cap);
